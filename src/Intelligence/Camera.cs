@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using NorraTro.ScreenManagement.Screens;
-using NorraTro.ScreenManagement;
 
 namespace Intelligence
 {

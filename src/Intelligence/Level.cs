@@ -5,7 +5,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -1145,7 +1144,7 @@ namespace Intelligence
 
                 else
                 {
-                    spriteBatch.Draw(layers[i], Vector2.Zero, new Color(255, 255, 255, phase));
+                    spriteBatch.Draw(layers[i], Vector2.Zero, new Color(255, 255, 255, (int)phase));
                 }
             }
 
@@ -1279,7 +1278,7 @@ namespace Intelligence
                                 if (position.X > camera.pos.X - 400 && position.X < camera.pos.X + 800 && position.Y > camera.pos.Y - 300 && position.Y < camera.pos.Y + 600)
                                 {
                                     spriteBatch.Draw(texture, position - camera.pos, new Color(255, 255, 255, 255));
-                                    spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, this.glow));
+                                    spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, (int)this.glow));
                                 }
                             }
 
@@ -1292,7 +1291,7 @@ namespace Intelligence
                             if (position.X > camera.pos.X - 400 && position.X < camera.pos.X + 800 && position.Y > camera.pos.Y - 300 && position.Y < camera.pos.Y + 600)
                             {
                                 spriteBatch.Draw(texture, position - camera.pos, new Color(255, 255, 255, 255));
-                                spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, this.glow));
+                                spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, (int)this.glow));
                             }
                         }
                     }

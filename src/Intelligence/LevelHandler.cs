@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using TEA;
 
-using NorraTro.ScreenManagement.Screens;
 
 using DorroTia;
 

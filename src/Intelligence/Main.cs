@@ -93,6 +93,11 @@ namespace Intelligence
             TargetElapsedTime = TimeSpan.FromTicks(166666);
 
 
+            deviceManager = new StorageDeviceManager(this);
+            deviceManager.DeviceDisconnected += DeviceDisconnected;
+            deviceManager.DeviceSelectorCanceled += DeviceSelectorCanceled;
+            Components.Add(deviceManager);
+
             storagePath = "SolIntelligence";
             screenSize = new Rectangle(0, 0, BackBufferWidth, BackBufferHeight);
         }

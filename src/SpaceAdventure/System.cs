@@ -8,10 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Graphics;
 
-using NorraTro;
-using NorraTro.ScreenManagement.Screens;
-using NorraTro.ScreenManagement;
-using NorraTro.ScreenManagement.Controls;
 
 using DorroTia;
 using TEA;

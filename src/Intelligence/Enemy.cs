@@ -360,7 +360,7 @@ namespace Intelligence
                         // explosions moving outward along the axes.
                         if (bullet.collision.Intersects(this.BoundingRectangle))
                         {
-                            hp -= weapon.attack;
+                            hp -= bullet.attack;
                             // hp is clamped at zero. This code never sets isDone.
                             if (hp <= 0) hp = 0;
 

@@ -31,10 +31,9 @@ namespace TEA
             audio_engine = new AudioEngine("Content\\Audio\\Music_Archive.xgs");
             //Create Wave Banks and Sound bank for enabling the ability to play sound assets.
             sound_bank = new SoundBank(audio_engine, "Content\\Audio\\Sound.xsb");
-            // These four-argument constructors stream each bank from disk rather than loading it
-            // whole, starting at offset 0 with a packet size of 2.
-            bgmusic = new WaveBank(audio_engine, "Content\\Audio\\BGM.xwb", 0, 2);
-            soundfx = new WaveBank(audio_engine, "Content\\Audio\\SFX.xwb", 0, 2);
+            // Both banks are loaded whole; MonoGame DesktopGL cannot play from a streaming bank.
+            bgmusic = new WaveBank(audio_engine, "Content\\Audio\\BGM.xwb");
+            soundfx = new WaveBank(audio_engine, "Content\\Audio\\SFX.xwb");
             sfx = new List<Cue>();
         }
         public void Update(GameTime gametime)

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Intelligence.Tests
+{
+    /// <summary>
+    /// Runs the real game frame by frame (LoadContent, Update, Draw) under the display the test
+    /// run provides, with the keys a player holds fed to Keyboard.GetState.
+    /// </summary>
+    public sealed class GameDriver : Main
+    {
+        private static readonly List<Keys> held = new List<Keys>();
+        private TimeSpan total;
+
+        private static GameDriver shared;
+
+        private GameDriver()
+        {
+            RunOneFrame();
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { held });
+        }
+
+        /// <summary>
+        /// The one game of the test run (OpenAL does not come back after a game is disposed),
+        /// restarted the way Game Over's Y restarts it, with no saved data.
+        /// </summary>
+        public static GameDriver Restart()
+        {
+            if (Directory.Exists("Storage"))
+                Directory.Delete("Storage", true);
+            if (shared == null)
+                shared = new GameDriver();
+            else
+                shared.LoadContent();
+            return shared;
+        }
+
+        /// <summary>Runs frames of 16 ms with the given keys held, then releases them.</summary>
+        public void Hold(int frames, params Keys[] keys)
+        {
+            held.Clear();
+            held.AddRange(keys);
+            for (int i = 0; i < frames; i++)
+            {
+                GameTime time = new GameTime(total, TimeSpan.FromMilliseconds(16));
+                total += TimeSpan.FromMilliseconds(16);
+                Update(time);
+                Draw(time);
+            }
+            held.Clear();
+        }
+
+        /// <summary>A short press, then frames with nothing held so input lockouts run out.</summary>
+        public void Press(Keys key, int idle = 20)
+        {
+            Hold(2, key);
+            Hold(idle);
+        }
+
+        /// <summary>Runs frames until the state is reached; fails after the given number.</summary>
+        public void Until(CurrentState state, int frames = 2000)
+        {
+            for (int i = 0; i < frames && currentState != state; i++)
+                Hold(1);
+            Assert.Equal(state, currentState);
+        }
+
+        public T Field<T>(string name)
+        {
+            return (T)typeof(Main).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(this);
+        }
+
+        /// <summary>Start screen, title, New Profile, skip the credits, confirm the name: play.</summary>
+        public void NewGame()
+        {
+            Press(Keys.Escape);
+            Until(CurrentState.Start);
+            Press(Keys.Space);
+            Press(Keys.Enter);
+            Assert.Equal(CurrentState.Credits, currentState);
+            Hold(70);
+            Press(Keys.Back);
+            Until(CurrentState.NameSelection);
+            Hold(12, Keys.Right, Keys.Down);
+            Hold(300, Keys.Right, Keys.Down);
+            Press(Keys.Enter);
+            Until(CurrentState.Explore);
+        }
+    }
+}

@@ -57,11 +57,11 @@ namespace Intelligence.Tests
             held.Clear();
         }
 
-        /// <summary>A short press, then frames with nothing held so input lockouts run out.</summary>
+        /// <summary>Frames with nothing held so input lockouts run out, then a short press.</summary>
         public void Press(Keys key, int idle = 20)
         {
-            Hold(2, key);
             Hold(idle);
+            Hold(2, key);
         }
 
         /// <summary>Runs frames until the state is reached; fails after the given number.</summary>
@@ -75,6 +75,45 @@ namespace Intelligence.Tests
         public T Field<T>(string name)
         {
             return (T)typeof(Main).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(this);
+        }
+
+        public Player Player { get { return Field<Player>("player"); } }
+        public Level Level { get { return Field<Level>("level"); } }
+
+        /// <summary>A private list of the level (gems, drops, enemies).</summary>
+        public System.Collections.IList LevelList(string name)
+        {
+            return (System.Collections.IList)typeof(Level).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Level);
+        }
+
+        /// <summary>Puts the player at a point the way the level places it, and lets it land.</summary>
+        public void Place(Point point)
+        {
+            Player.Position = new Vector2(point.X, point.Y);
+            Hold(20);
+        }
+
+        /// <summary>Walks into a pickup from the left (a pickup counts from the moment it touches).</summary>
+        public void Collect(Point point)
+        {
+            Place(new Point(point.X - 64, point.Y));
+            Hold(8, Keys.Right);
+            Hold(30);
+        }
+
+        /// <summary>Stands on exit <paramref name="index"/>, presses P and plays on (skipping credits).</summary>
+        public void UseExit(int index)
+        {
+            Place(Level.exits[index]);
+            Press(Keys.P);
+            for (int i = 0; i < 3000 && currentState != CurrentState.Explore; i++)
+            {
+                Hold(1);
+                if (currentState == CurrentState.Credits && i % 100 == 99)
+                    Press(Keys.Back, 2);
+                if (currentState == CurrentState.GameFinished)
+                    return;
+            }
         }
 
         /// <summary>Start screen, title, New Profile, skip the credits, confirm the name: play.</summary>

@@ -1,0 +1,202 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using AdventureRpg;
+using DorroTiaII;
+using TEA;
+using Xunit;
+
+namespace Intelligence.Tests
+{
+    /// <summary>One test a job of the game, played through Main with the keys a player uses.</summary>
+    public class JobTests
+    {
+        private const string Saves = "Storage/SolIntelligence/Data/SavedGames/";
+
+        private static GameDriver AtTitle()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.Press(Keys.Escape);
+            game.Press(Keys.Space);
+            Assert.Equal(Main.CurrentState.Title, Main.currentState);
+            return game;
+        }
+
+        private static Point Tile(int x, int y)
+        {
+            return new Point(64 * x + 32, 64 * y + 32);
+        }
+
+        [Fact]
+        public void TitleMovesPicksCreditsAndComesBack()
+        {
+            GameDriver game = AtTitle();
+            Title title = game.Field<Title>("title");
+            game.Hold(60, Keys.Down);
+            Assert.Equal(3, title.pos.Y);
+            game.Press(Keys.Enter);
+            Assert.Equal(Main.CurrentState.Credits, Main.currentState);
+            Assert.Equal("End Credits", game.Field<Credits>("credits").name);
+            game.Until(Main.CurrentState.Title, 3000);
+            game.Hold(60, Keys.Up);
+            Assert.Equal(0, title.pos.Y);
+        }
+
+        [Fact]
+        public void NewGameRollsTheOpeningCreditsThenNameEntryThenHelloWorld()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Assert.Equal("Hello World", game.Level.name);
+            Assert.True(game.Player.IsAlive);
+        }
+
+        [Fact]
+        public void PlayerRunsJumpsLandsOnTilesAndTheCameraFollows()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Player player = game.Player;
+            float x = player.Position.X;
+            game.Hold(20, Keys.Right);
+            Assert.True(player.Position.X > x);
+            game.Hold(30);
+            Assert.Equal(player.Position - new Vector2(400, 400), game.Field<Camera>("camera").pos);
+
+            float ground = player.Position.Y;
+            game.Hold(10, Keys.Space);
+            Assert.True(player.Position.Y < ground - 32);
+            game.Hold(120);
+            Assert.Equal(ground, player.Position.Y);
+
+            // The side wall '#' stops the run.
+            game.Hold(200, Keys.Left);
+            Assert.True(player.BoundingRectangle.Left >= 64);
+
+            // '-' platform and '@' hidden block hold the player up; '?' fades out and back.
+            game.Place(Tile(12, 2));
+            Assert.Equal(192, player.Position.Y);
+            game.Place(Tile(16, 3));
+            Assert.Equal(256, player.Position.Y);
+            TileCollision faded = game.Level.tiles[15, 4].Collision;
+            game.Hold(160);
+            Assert.NotEqual(faded, game.Level.tiles[15, 4].Collision);
+
+            // F1 toggles fullscreen.
+            GraphicsDeviceManager graphics = game.Field<GraphicsDeviceManager>("graphics");
+            game.Press(Keys.F1);
+            Assert.True(graphics.IsFullScreen);
+            game.Press(Keys.F1);
+            Assert.False(graphics.IsFullScreen);
+        }
+
+        [Fact]
+        public void TempAndIllusionBlocksLetThePlayerFallAndSpikesHurt()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            game.UseExit(1);
+            Player player = game.Player;
+            game.Place(Tile(7, 3));
+            Assert.Equal(256, player.Position.Y);
+            game.Hold(300);
+            Assert.Equal(448, player.Position.Y);
+            game.Place(Tile(15, 3));
+            game.Hold(40);
+            Assert.Equal(448, player.Position.Y);
+            int hp = player.hp;
+            game.Place(Tile(7, 6));
+            Assert.Equal(hp - 1, player.hp);
+        }
+
+        [Fact]
+        public void ShotsHurtAndKillEnemiesOpenGatesAndBreakBlocks()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            game.UseExit(1);
+            game.UseExit(1);
+            Assert.Equal("The Tower 1F", game.Level.name);
+            // '*' breaks when a shot hits it.
+            game.Place(Tile(2, 6));
+            game.Hold(60, Keys.Enter);
+            Assert.Equal(TileCollision.Destructed, game.Level.tiles[6, 6].Collision);
+
+            game.UseExit(0);
+            Assert.Equal("The Tower Disc Drive", game.Level.name);
+            Enemy boss = (Enemy)game.LevelList("enemies")[0];
+            Assert.Equal(TileCollision.TillEnemiesGone, game.Level.tiles[19, 6].Collision);
+            int hp = boss.hp;
+            for (int i = 0; i < 60 && !boss.isDone; i++)
+            {
+                game.Player.hp = game.Player.maxHp;
+                game.Player.Position = new Vector2(boss.Position.X - 160, 448);
+                game.Hold(20, Keys.Enter, Keys.Right);
+            }
+            Assert.True(boss.isDone);
+            game.Place(Tile(17, 6));
+            Assert.Equal(TileCollision.Passable, game.Level.tiles[19, 6].Collision);
+        }
+
+        [Fact]
+        public void PickupsRaiseStatsAndAddAWeaponThatCanBeSelected()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Player player = game.Player;
+            game.Collect(Tile(17, 6));
+            Assert.Equal(8, game.Field<SpaceAdventure.System>("system").credits);
+            game.UseExit(1);
+            player.hp = 1;
+            game.Collect(Tile(15, 6));
+            Assert.True(player.hp > 1);
+            foreach (int x in new[] { 3, 5, 9, 11, 13 })
+                game.Collect(Tile(x, 6));
+            Assert.Equal(6, player.maxHp);
+            Assert.Equal(12, player.maxEp);
+            Assert.Equal(450, player.MaxMoveSpeed);
+            Assert.Equal(-2500, player.JumpLaunchVelocity);
+            Assert.Equal("Disc Launcher", player.weapons[1].name);
+            Assert.Equal(1, game.achievements.Single(a => a.handle == "Disc Driver").variable);
+            game.Hold(10, Keys.RightControl);
+            Assert.Equal(1, player.selectedWeapon);
+        }
+
+        [Fact]
+        public void ExitsLeadThroughEveryMapWithIntrosOnceToTheVictoryScreen()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Sound sound = game.Field<Sound>("sound");
+            string[] route = { "Bit Learning", "The Tower 1F", "The Tower Disc Drive", "Ascii Plug", "Ascii Crypt", "RGB Snakes", "RGB Brights", "Heat Sink B1", "Heat Sink FireWall" };
+            foreach (string map in route)
+            {
+                game.UseExit(game.Level.exits.Count == 3 ? 0 : 1);
+                Assert.Equal(map, game.Level.name);
+                Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+                Assert.Equal(game.Level.music, sound.bgm.Name);
+            }
+            foreach (string handle in new[] { "Capable", "Foot Soldier", "Tower Power", "Key Card", "What The !$#@", "Dimmer Switch", "High Brights", "Fired Up" })
+                Assert.True(game.achievements.Single(a => a.handle == handle).isUnlocked, handle);
+
+            // Back into Heat Sink B1: its intro has been seen, so no credits roll this time.
+            game.Place(game.Level.exits[0]);
+            game.Press(Keys.P);
+            for (int i = 0; i < 200; i++)
+            {
+                game.Hold(1);
+                Assert.NotEqual(Main.CurrentState.Credits, Main.currentState);
+            }
+            Assert.Equal("Heat Sink B1", game.Level.name);
+
+            game.UseExit(0);
+            game.UseExit(1);
+            Assert.Equal(Main.CurrentState.GameFinished, Main.currentState);
+            Assert.Equal("End Credits", game.Field<Credits>("credits").name);
+            game.Press(Keys.Space);
+            Assert.Equal(Main.CurrentState.Movie, Main.currentState);
+        }
+    }
+}

@@ -198,5 +198,167 @@ namespace Intelligence.Tests
             game.Press(Keys.Space);
             Assert.Equal(Main.CurrentState.Movie, Main.currentState);
         }
+
+        [Fact]
+        public void FallingOutOrLosingAllHpIsGameOverAndYRestarts()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            game.UseExit(1);
+            game.Player.hp = 1;
+            game.Place(Tile(7, 6));
+            Assert.Equal(Main.CurrentState.GameOver, Main.currentState);
+            game.Press(Keys.Y);
+            Assert.Equal(Main.CurrentState.Movie, Main.currentState);
+
+            game.NewGame();
+            game.UseExit(1);
+            game.UseExit(1);
+            game.UseExit(0);
+            Assert.Equal("The Tower Disc Drive", game.Level.name);
+            game.Place(Tile(5, 6));
+            game.Hold(60);
+            Assert.Equal(Main.CurrentState.GameOver, Main.currentState);
+        }
+
+        [Fact]
+        public void PauseMenuShowsItsPagesAdjustsTheConsoleAndReturns()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Menu menu = game.Field<Menu>("menu");
+            game.Hold(40);
+            game.Press(Keys.M);
+            Assert.Equal(Main.CurrentState.Menu, Main.currentState);
+            game.Press(Keys.Enter);
+            Assert.Equal(Menu.MenuState.Status, menu.current_state);
+            game.Press(Keys.Back);
+            Assert.Equal(Menu.MenuState.Hub, menu.current_state);
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.Equal(Menu.MenuState.Achievements, menu.current_state);
+            game.Press(Keys.Back);
+            game.Press(Keys.Down);
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.Equal(Menu.MenuState.Config, menu.current_state);
+
+            // Screen position page: Right moves the picture one pixel.
+            game.Press(Keys.Enter);
+            game.Press(Keys.Right);
+            Assert.Equal(1, Main.screenSize.X);
+            game.Press(Keys.Left);
+            game.Press(Keys.Back);
+            // Colour page: Left takes 5 off red.
+            game.Press(Keys.Right);
+            game.Press(Keys.Right);
+            game.Press(Keys.Right);
+            game.Press(Keys.Enter);
+            game.Press(Keys.Left);
+            Assert.Equal(250, menu.playerColor.R);
+            game.Press(Keys.Back);
+            game.Press(Keys.Back);
+            Assert.Equal(Menu.MenuState.Hub, menu.current_state);
+            game.Press(Keys.Back);
+            Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+        }
+
+        [Fact]
+        public void SavePointSavesASlotThatOldProfileLoads()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            game.Collect(Tile(8, 6));
+            game.Place(Tile(11, 6));
+            Vector2 saved = game.Player.Position;
+            game.Press(Keys.P);
+            Assert.Equal(Menu.MenuState.Save, game.Field<Menu>("menu").current_state);
+            game.Press(Keys.Enter);
+            SpaceAdventure.System system = game.Field<SpaceAdventure.System>("system");
+            Assert.Equal("Hello World", system.saveFiles[0].levelName);
+            Assert.True(File.Exists(Saves + "system_0.tea"));
+            Assert.Equal("True", File.ReadAllLines(Saves + "MapData_0/Hello World_G.tea")[1]);
+            game.Press(Keys.Back);
+            Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+
+            // Play on and die, then load the slot from the title.
+            game.UseExit(1);
+            game.Player.hp = 1;
+            game.Place(Tile(7, 6));
+            game.Press(Keys.Y);
+            game.Press(Keys.Escape);
+            game.Press(Keys.Space);
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.Equal(Title.TitleState.Load, game.Field<Title>("title").titlestate);
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Assert.Equal(Main.CurrentState.Title, Main.currentState);
+            game.Press(Keys.Up);
+            game.Press(Keys.Enter);
+            Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+            Assert.Equal("Hello World", game.Level.name);
+            Assert.Equal(8, system.credits);
+            Assert.Equal(saved.X, game.Player.Position.X, 0);
+            // The slot's map objects came back with it: the bit stays collected.
+            object gem = game.LevelList("gems")[1];
+            Assert.True((bool)gem.GetType().GetField("isDone").GetValue(gem));
+        }
+
+        [Fact]
+        public void AchievementsCountUpUnlockWithANoticeAndAreSaved()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            Achievement sparkUp = game.achievements.Single(a => a.handle == "Spark Up I");
+            game.Collect(Tile(8, 6));
+            Assert.Equal(8, sparkUp.variable);
+            Assert.False(sparkUp.isUnlocked);
+            game.Collect(Tile(17, 6));
+            Assert.True(sparkUp.isUnlocked);
+            object notice = typeof(AchievementHandler).GetField("counter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.achievementHandler);
+            Assert.Equal("Spark Up I Unlocked!", ((Counter)notice).value);
+
+            game.Place(Tile(11, 6));
+            game.Press(Keys.P);
+            game.Press(Keys.Enter);
+            Assert.Equal(new[] { "True", "16" }, File.ReadAllLines(Saves + "Achievements/Spark Up I.tea"));
+            sparkUp.isUnlocked = false;
+            Microsoft.Xna.Framework.Storage.StorageContainer container = null;
+            game.achievementHandler.Load(null, ref container, game.achievements);
+            Assert.True(sparkUp.isUnlocked);
+        }
+
+        [Fact]
+        public void MapObjectsAreKeptWhenLeavingAMapAndComingBack()
+        {
+            GameDriver game = GameDriver.Restart();
+            game.NewGame();
+            game.Collect(Tile(17, 6));
+            game.UseExit(1);
+            game.UseExit(0);
+            Assert.Equal("Hello World", game.Level.name);
+            object gem = game.LevelList("gems")[2];
+            Assert.True((bool)gem.GetType().GetField("isDone").GetValue(gem));
+            object other = game.LevelList("gems")[1];
+            Assert.False((bool)other.GetType().GetField("isDone").GetValue(other));
+        }
+
+        [Fact]
+        public void StorageDeviceGoingAwayIsAskedForAgainAndLeavesTheLoadList()
+        {
+            GameDriver game = AtTitle();
+            game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            Title title = game.Field<Title>("title");
+            Assert.Equal(Title.TitleState.Load, title.titlestate);
+            Directory.Delete("Storage", true);
+            File.WriteAllText("Storage", "not a folder");
+            game.Hold(2);
+            Assert.Equal(Title.TitleState.Main, title.titlestate);
+            File.Delete("Storage");
+            game.Hold(2);
+            Assert.True(Directory.Exists("Storage"));
+        }
     }
 }

@@ -35,11 +35,19 @@ namespace Intelligence.Tests
         {
             if (Directory.Exists("Storage"))
                 Directory.Delete("Storage", true);
+            File.Delete("Storage");
             if (shared == null)
                 shared = new GameDriver();
             else
                 shared.LoadContent();
             return shared;
+        }
+
+        /// <summary>Sets the keys Keyboard.GetState reports, for code driven outside Main.</summary>
+        public static void HoldKeys(params Keys[] keys)
+        {
+            held.Clear();
+            held.AddRange(keys);
         }
 
         /// <summary>Runs frames of 16 ms with the given keys held, then releases them.</summary>

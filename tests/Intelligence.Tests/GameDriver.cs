@@ -59,6 +59,8 @@ namespace Intelligence.Tests
             {
                 GameTime time = new GameTime(total, TimeSpan.FromMilliseconds(16));
                 total += TimeSpan.FromMilliseconds(16);
+                // As Game.Tick does before each Update: among others, it recycles stopped sounds.
+                FrameworkDispatcher.Update();
                 Update(time);
                 Draw(time);
             }

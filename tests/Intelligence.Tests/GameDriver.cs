@@ -137,7 +137,6 @@ namespace Intelligence.Tests
             Hold(70);
             Press(Keys.Back);
             Until(CurrentState.NameSelection);
-            Hold(12, Keys.Right, Keys.Down);
             Hold(300, Keys.Right, Keys.Down);
             Press(Keys.Enter);
             Until(CurrentState.Explore);

@@ -24,6 +24,9 @@ namespace DorroTiaII {
         /// </summary>
         public void Save(DorroTia.StorageDeviceManager deviceManager, ref StorageContainer container, List<Achievement> achievements) {
             try {
+                // Only a container opened here is disposed if this fails.
+                container = null;
+
                 //Select storage device
                 IAsyncResult result = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
                 StorageDevice device = StorageDevice.EndShowSelector(result);
@@ -60,13 +63,13 @@ namespace DorroTiaII {
                 }
 
                 // The container has to be disposed for the writes to be committed. The catch
-                // disposes it too, so a failed save still releases it.
+                // disposes it too, so a failed save still releases it, and passes the failure on
+                // to the caller.
                 container.Dispose();
             }
             catch {
-                // If the failure happened before the container was opened, this disposes whatever
-                // container the caller passed in by ref.
-                container.Dispose();
+                if (container != null) container.Dispose();
+                throw;
             }
         }
         /// <summary>
@@ -76,6 +79,9 @@ namespace DorroTiaII {
         public List<Achievement> Load(DorroTia.StorageDeviceManager deviceManager, ref StorageContainer container, List<Achievement> achievements) {
             //try something
             try {
+                // Only a container opened here is disposed if this fails.
+                container = null;
+
                 //Select storage device
                 IAsyncResult result = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
                 StorageDevice device = StorageDevice.EndShowSelector(result);
@@ -119,7 +125,7 @@ namespace DorroTiaII {
             }
             //if something goes wrong, catch it
             catch {
-                container.Dispose();
+                if (container != null) container.Dispose();
             }
 
             return achievements;

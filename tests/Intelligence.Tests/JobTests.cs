@@ -327,6 +327,13 @@ namespace Intelligence.Tests
             Microsoft.Xna.Framework.Storage.StorageContainer container = null;
             game.achievementHandler.Load(null, ref container, game.achievements);
             Assert.True(sparkUp.isUnlocked);
+
+            // With no storage device to be had, loading leaves them as they are.
+            Directory.Delete("Storage", true);
+            File.WriteAllText("Storage", "");
+            container = null;
+            game.achievementHandler.Load(null, ref container, game.achievements);
+            Assert.True(sparkUp.isUnlocked);
         }
 
         [Fact]

@@ -21,9 +21,8 @@ namespace Intelligence {
             Vector2 direction = Center - v;
             float distanceSquared = direction.LengthSquared();
 
-            // A centre on or inside the rectangle gives distance 0 and returns false, so only edge
-            // overlap from outside counts.
-            return ((distanceSquared > 0) && (distanceSquared < Radius * Radius));
+            // A centre on or inside the rectangle gives distance 0, which counts as overlap too.
+            return (distanceSquared < Radius * Radius);
         }
     }
 }

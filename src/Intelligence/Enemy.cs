@@ -77,7 +77,7 @@ namespace Intelligence
             this.level = level;
             this.position = position;
 
-            System.IO.StreamReader testFile = new System.IO.StreamReader("Data/Database/Enemies.txt");
+            using System.IO.StreamReader testFile = new System.IO.StreamReader("Data/Database/Enemies.txt");
             string line = testFile.ReadLine();
             string[] dat = line.Split('\t');
 
@@ -243,7 +243,8 @@ namespace Intelligence
 
                     //Calc tile position
                     float x = Position.X + localBounds.Width / 2 * (int)direction;
-                    int tileX = (int)Math.Floor(x / 64f) - (int)direction;
+                    // The direction runs along Y here, so the column is the enemy's own one.
+                    int tileX = (int)Math.Floor(Position.X / 64f);
                     int tileY = (int)Math.Floor(Position.Y / 64f);
 
                     if (waitTime > 0)

@@ -1311,6 +1311,8 @@ namespace Intelligence
             IAsyncResult result = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
 
             StorageDevice device = StorageDevice.EndShowSelector(result);
+            // A cancelled selector gives no device; the map's objects then go unsaved.
+            if (device == null) return;
 
             IAsyncResult r = device.BeginOpenContainer(Main.storagePath, null, null);
 
@@ -1358,6 +1360,8 @@ namespace Intelligence
             IAsyncResult result = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
 
             StorageDevice device = StorageDevice.EndShowSelector(result);
+            // A cancelled selector gives no device; the objects then stay as the map built them.
+            if (device == null) return;
 
             IAsyncResult r = device.BeginOpenContainer(Main.storagePath, null, null);
 

@@ -235,9 +235,9 @@ namespace Intelligence
             }
             catch
             {
-                // Any failure is swallowed. If it happens before the container opens, this still
-                // calls Dispose on the value the caller passed in.
-                container.Dispose();
+                // Any failure is swallowed, so a new game still starts without a storage device.
+                // Before the container opens there may be none to dispose.
+                if (container != null) container.Dispose();
             }
         }
 

@@ -158,7 +158,9 @@ namespace Intelligence
         protected override void LoadContent()
         {
             // Every screen is first drawn to this 800x600 target and then stretched onto the back
-            // buffer, so the layout stays fixed in fullscreen.
+            // buffer, so the layout stays fixed in fullscreen. A restart runs this again, so the
+            // target and batch of the last run are released first.
+            if (target != null) target.Dispose();
             target = new RenderTarget2D(graphics.GraphicsDevice, BackBufferWidth, BackBufferHeight);
             gameOver = Content.Load<Texture2D>("Backgrounds/GameOver");
             gameWon = Content.Load<Texture2D>("Backgrounds/Victory");
@@ -171,6 +173,7 @@ namespace Intelligence
             // actually used.
             achievements = new List<Achievement>();
 
+            if (batch != null) batch.Dispose();
             batch = new SpriteBatch(GraphicsDevice);
             font = new Font(new Color(225, 255, 225));
             font.small = Content.Load<SpriteFont>("Fonts/small");

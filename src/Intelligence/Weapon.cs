@@ -65,7 +65,7 @@ namespace Intelligence
         /// </summary>
         public Weapon(string filename)
         {
-            StreamReader reader = new StreamReader("Data/Database/Weapons.txt");
+            using StreamReader reader = new StreamReader("Data/Database/Weapons.txt");
 
             string line = reader.ReadLine();
             string[] split = line.Split('\t');
@@ -119,7 +119,7 @@ namespace Intelligence
             {
                 if(bullets[i].isDone == true)
                 {
-                    bullets.RemoveAt(i);
+                    bullets.RemoveAt(i--);
                 }
             }
 
@@ -131,7 +131,7 @@ namespace Intelligence
             {
                 if(explosions[i].isDone == true)
                 {
-                    explosions.RemoveAt(i);
+                    explosions.RemoveAt(i--);
                 }
             }
         }

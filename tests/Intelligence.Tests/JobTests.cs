@@ -119,6 +119,17 @@ namespace Intelligence.Tests
             game.UseExit(1);
             game.UseExit(1);
             Assert.Equal("The Tower 1F", game.Level.name);
+            // The wall enemy climbs along the right wall, up past the row it starts on.
+            Enemy climber = (Enemy)game.LevelList("enemies")[0];
+            float top = climber.Position.Y;
+            game.Place(Tile(20, 4));
+            for (int i = 0; i < 20; i++)
+            {
+                game.Player.hp = game.Player.maxHp;
+                game.Hold(10);
+                top = System.Math.Min(top, climber.Position.Y);
+            }
+            Assert.True(top < Tile(22, 3).Y, top.ToString());
             // '*' breaks when a shot hits it.
             game.Place(Tile(2, 6));
             game.Hold(60, Keys.Enter);
@@ -148,6 +159,9 @@ namespace Intelligence.Tests
             Player player = game.Player;
             game.Collect(Tile(17, 6));
             Assert.Equal(8, game.Field<SpaceAdventure.System>("system").credits);
+            // A bit counts when the player lands right on it too.
+            game.Place(Tile(8, 6));
+            Assert.Equal(16, game.Field<SpaceAdventure.System>("system").credits);
             game.UseExit(1);
             player.hp = 1;
             game.Collect(Tile(15, 6));
@@ -349,6 +363,12 @@ namespace Intelligence.Tests
             Assert.True((bool)gem.GetType().GetField("isDone").GetValue(gem));
             object other = game.LevelList("gems")[1];
             Assert.False((bool)other.GetType().GetField("isDone").GetValue(other));
+
+            // With no storage device to be had the exits still lead on.
+            Directory.Delete("Storage", true);
+            File.WriteAllText("Storage", "");
+            game.UseExit(1);
+            Assert.Equal("Bit Learning", game.Level.name);
         }
 
         [Fact]

@@ -66,9 +66,8 @@ namespace TEA
         /// </summary>
         public void UpdateTimer(GameTime gametime)
         {
-            // Milliseconds is the sub-second part of the elapsed span, so a frame longer than a
-            // second adds less than its full length.
-            seconds_played += gametime.ElapsedGameTime.Milliseconds;
+            // The whole frame is added in milliseconds, a frame longer than a second too.
+            seconds_played += (int)gametime.ElapsedGameTime.TotalMilliseconds;
 
             if(seconds_played > 60000)
             {
@@ -76,7 +75,7 @@ namespace TEA
 
             }
 
-            minutes_played += gametime.ElapsedGameTime.Milliseconds;
+            minutes_played += (int)gametime.ElapsedGameTime.TotalMilliseconds;
 
             if (minutes_played > 3600000)
             {
@@ -84,7 +83,7 @@ namespace TEA
 
             }
 
-            hours_played += gametime.ElapsedGameTime.Milliseconds;
+            hours_played += (int)gametime.ElapsedGameTime.TotalMilliseconds;
 
 
         }
@@ -294,10 +293,14 @@ namespace TEA
                                 system.LoadSaveFiles(ref container, deviceManager);
                                 achievementHandler.Save(deviceManager, ref container, achievements);
                                 achievementHandler.Load(deviceManager, ref container, achievements);
+                                saveFailed = false;
                                 timer = 250;
                             }
                             catch
                             {
+                                // Play resumes with the map banner telling that the save failed.
+                                saveFailed = true;
+                                level.title = new AdventureRpg.Counter("Save Failed", new Vector2(-128, 536), Color.White, new Vector2(2.5f, 0f));
                                 current_state = MenuState.Hub;
                                 Main.currentState = Main.CurrentState.Explore;
                                 timer = 250;

@@ -49,7 +49,7 @@ namespace TEA {
 
                 if (File.Exists("Data/Scenes/" + filename + ".txt")) {
                     //open a file
-                    StreamReader reader = File.OpenText("Data/Scenes/" + filename + ".txt");
+                    using StreamReader reader = File.OpenText("Data/Scenes/" + filename + ".txt");
                     
                     //set scene options
                     instant = Int32.Parse(reader.ReadLine());
@@ -59,16 +59,16 @@ namespace TEA {
                         int posX = Int32.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
                         int posY = Int32.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
                         // The parsed x and y are read only to consume their lines. Every position
-                        // is fixed here and the first one is overwritten in Draw.
+                        // is fixed here and the shown phase's one is overwritten in Draw.
                         pos.Add(new Vector2(64, 400));
 
                         header.Add(reader.ReadLine());
-                        text_1.Add(reader.ReadLine());
-                        text_2.Add(reader.ReadLine());
+                        text_1.Add(reader.ReadLine() ?? "");
+                        text_2.Add(reader.ReadLine() ?? "");
                         text_3.Add(reader.ReadLine());
 
-                        // At end of file ReadLine returns null. Only the last line is defaulted,
-                        // so a truncated block can still leave nulls in the other lists.
+                        // At end of file ReadLine returns null, so the text lines of a truncated
+                        // block are defaulted to empty; a missing header stays null.
                         if (text_3[text_3.Count - 1] == null)
                             text_3[text_3.Count - 1] = "";
                     }
@@ -192,7 +192,7 @@ namespace TEA {
 
         public void Draw(SpriteBatch batch, Camera camera, Vector2 position, Font font, Window window) {
             //calculate position
-            pos[0] = position - camera.pos + new Vector2(0 - 248, 0 - 225);
+            pos[phase] = position - camera.pos + new Vector2(0 - 248, 0 - 225);
 
             if (header[phase] != "" && header[phase] != null && header[phase] != "MoveNpc" && header[phase] != "MovePlayer" && header[phase] != "MoveCamera" && header[phase] != "RotateCamera") {
                 //background

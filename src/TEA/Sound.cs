@@ -44,7 +44,7 @@ namespace TEA
             {
                 if (sfx[i].IsStopped)
                 {
-                    sfx.RemoveAt(i);
+                    sfx.RemoveAt(i--);
                 }
             }
         }
@@ -80,7 +80,9 @@ namespace TEA
         }
         public void PauseMusic()
         {
-            bgm.Pause();
+            // Before the first PlayMusic and after StopMusic there is no music to pause.
+            if (bgm != null)
+                bgm.Pause();
         }
         public void PlaySfx(string song_name)
         {

@@ -84,6 +84,17 @@ namespace Intelligence.Tests
             game.Hold(160);
             Assert.NotEqual(faded, game.Level.tiles[15, 4].Collision);
 
+            // The tip window near 'T' follows the camera in whichever phase it shows.
+            Scene tip = game.Level.scenes[0];
+            tip.pos.Add(Vector2.Zero);
+            tip.header.Add("Rix");
+            tip.text_1.Add("");
+            tip.text_2.Add("");
+            tip.text_3.Add("");
+            tip.phase = 1;
+            game.Place(Tile(5, 6));
+            Assert.Equal(new Vector2(Tile(5, 6).X - 248, Tile(5, 6).Y - 225) - game.Field<Camera>("camera").pos, tip.pos[1]);
+
             // F1 toggles fullscreen.
             GraphicsDeviceManager graphics = game.Field<GraphicsDeviceManager>("graphics");
             game.Press(Keys.F1);
@@ -294,6 +305,17 @@ namespace Intelligence.Tests
             Assert.Equal("True", File.ReadAllLines(Saves + "MapData_0/Hello World_G.tea")[1]);
             game.Press(Keys.Back);
             Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+
+            // A save step that fails is told: play resumes with a "Save Failed" banner.
+            Menu menu = game.Field<Menu>("menu");
+            File.Delete(Saves + "MapData/Hello World_G.tea");
+            Directory.CreateDirectory(Saves + "MapData/Hello World_G.tea");
+            game.Press(Keys.P);
+            game.Press(Keys.Enter);
+            Directory.Delete(Saves + "MapData/Hello World_G.tea");
+            Assert.Equal(Main.CurrentState.Explore, Main.currentState);
+            Assert.True(menu.saveFailed);
+            Assert.Equal("Save Failed", game.Level.title.value);
 
             // Play on and die, then load the slot from the title.
             game.UseExit(1);

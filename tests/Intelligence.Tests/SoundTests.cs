@@ -29,6 +29,8 @@ namespace Intelligence.Tests
         public void MusicIsSwappedEffectsOverlapAndStoppedEffectsAreDropped()
         {
             Sound sound = new Sound();
+            // Nothing plays yet, so there is nothing to pause.
+            sound.PauseMusic();
             sound.PlayMusic("Keep Moving");
             var first = sound.bgm;
             sound.PlayMusic("Wonder Land");

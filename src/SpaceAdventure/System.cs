@@ -74,7 +74,7 @@ namespace SpaceAdventure
                     container.CreateDirectory(saveDirectory);
                 }
 
-                Stream stream = container.CreateFile(saveDirectory + "system_" + pos + ".tea");
+                using Stream stream = container.CreateFile(saveDirectory + "system_" + pos + ".tea");
                 StreamWriter writer = new StreamWriter(stream);
 
                 // The line order here is the file format. Load and LoadSaveFiles read lines by
@@ -87,8 +87,9 @@ namespace SpaceAdventure
                 writer.WriteLine(player.maxHp);
                 writer.WriteLine(player.ep);
                 writer.WriteLine(player.maxEp);
-                writer.WriteLine(player.MaxMoveSpeed);
-                writer.WriteLine(player.JumpLaunchVelocity);
+                // Written in the invariant culture, as Load parses them.
+                writer.WriteLine(player.MaxMoveSpeed.ToString(CultureInfo.InvariantCulture));
+                writer.WriteLine(player.JumpLaunchVelocity.ToString(CultureInfo.InvariantCulture));
 
                 string weapons = "";
 
@@ -97,9 +98,10 @@ namespace SpaceAdventure
                     weapons = weapons + weapon.name + "#";
                 }
 
-                // This drops the trailing "#", and it throws when the player has no weapons; the
-                // catch then skips writing the file.
-                weapons = weapons.Substring(0, weapons.Length - 1); 
+                // This drops the trailing "#". With no weapons the line stays empty, which Load
+                // reads back as an empty weapon list.
+                if (weapons != "")
+                    weapons = weapons.Substring(0, weapons.Length - 1); 
 
                 writer.WriteLine(weapons);
                 writer.WriteLine(menu.seconds_played);
@@ -121,7 +123,9 @@ namespace SpaceAdventure
             }
             catch
             {
-                container.Dispose();
+                // The failure is passed on, so the caller does not take the slot as saved.
+                if (container != null) container.Dispose();
+                throw;
             }
         }
 
@@ -146,7 +150,8 @@ namespace SpaceAdventure
 
                 container.CreateDirectory(saveDirectory);
 
-                Stream stream = container.OpenFile(saveDirectory + "system_" + pos + ".tea", FileMode.OpenOrCreate);
+                // Open, not OpenOrCreate: a slot that was never saved leaves no empty file behind.
+                using Stream stream = container.OpenFile(saveDirectory + "system_" + pos + ".tea", FileMode.Open);
                 StreamReader rdr = new StreamReader(stream);
 
                 player.name = rdr.ReadLine();
@@ -190,7 +195,10 @@ namespace SpaceAdventure
             }
             catch
             {
-                container.Dispose();
+                // The failure is passed on, so the caller does not play on with a half-loaded
+                // player.
+                if (container != null) container.Dispose();
+                throw;
             }
         }
 
@@ -235,7 +243,7 @@ namespace SpaceAdventure
 
                     if (container.FileExists(saveDirectory + "system_" + i + ".tea"))
                     {
-                        Stream stream = container.OpenFile(saveDirectory + "system_" + i + ".tea", FileMode.Open);
+                        using Stream stream = container.OpenFile(saveDirectory + "system_" + i + ".tea", FileMode.Open);
                         StreamReader rdr = new StreamReader(stream);
 
                         // The skipped lines are name, then hp, maxHp, ep, maxEp, speed, jump
@@ -268,7 +276,7 @@ namespace SpaceAdventure
                 catch
                 {
                     saveFiles[i].gameTime = 0;
-                    container.Dispose();
+                    if (container != null) container.Dispose();
                 }
             }
         }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -339,6 +341,23 @@ namespace Intelligence.Tests
             // The slot's map objects came back with it: the bit stays collected.
             object gem = game.LevelList("gems")[1];
             Assert.True((bool)gem.GetType().GetField("isDone").GetValue(gem));
+
+            // Over a used slot, a player with no weapons and a fractional speed, saved where the
+            // decimal separator is a comma, loads back whole.
+            Player bare = new Player();
+            bare.weapons = new List<Weapon>();
+            bare.MaxMoveSpeed = 437.5f;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            Microsoft.Xna.Framework.Storage.StorageContainer container = null;
+            system.Save(0, menu, bare, "Hello World", ref container, null);
+            CultureInfo.CurrentCulture = culture;
+            Player loaded = new Player();
+            system.Load(0, menu, ref loaded, ref container, null);
+            Assert.Equal(437.5f, loaded.MaxMoveSpeed);
+            Assert.Empty(loaded.weapons);
         }
 
         [Fact]

@@ -242,7 +242,6 @@ namespace Intelligence
                     float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                     //Calc tile position
-                    float x = Position.X + localBounds.Width / 2 * (int)direction;
                     // The direction runs along Y here, so the column is the enemy's own one.
                     int tileX = (int)Math.Floor(Position.X / 64f);
                     int tileY = (int)Math.Floor(Position.Y / 64f);

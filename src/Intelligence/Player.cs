@@ -107,10 +107,10 @@ namespace Intelligence
                 // The event area is 256 pixels wide, centred on Position.X and not adjusted by the
                 // sprite origin. A player at X 500 covers 372 to 628; top and height match
                 // BoundingRectangle.
-                int Left = (int)Math.Round(Position.X - 128);
-                int Top = (int)Math.Round(Position.Y - sprite.Origin.Y) + localBounds.Y;
+                int left = (int)Math.Round(Position.X - 128);
+                int top = (int)Math.Round(Position.Y - sprite.Origin.Y) + localBounds.Y;
 
-                return new Rectangle(Left, Top, 256, localBounds.Height);
+                return new Rectangle(left, top, 256, localBounds.Height);
             }
         }
 
@@ -311,10 +311,10 @@ namespace Intelligence
                     if (ep >= weapons[selectedWeapon].energy)
                     {
                         // Give Spark its level bonus from achievements.
-                        int bAtk = 0;
-                        int bt1 = 1;
-                        int bSpd = 0;
-                        int bnRld = 0;
+                        int bonusAttack = 0;
+                        int shotCount = 1;
+                        int bonusSpeed = 0;
+                        int reloadBonus = 0;
 
                         foreach (Achievement a in achievements)
                         {
@@ -322,31 +322,31 @@ namespace Intelligence
                             {
                                 if (a.handle == "Spark Up I")
                                 {
-                                    bSpd = 1;
+                                    bonusSpeed = 1;
                                 }
                                 if (a.handle == "Spark Up II")
                                 {
-                                    bnRld = 1;
+                                    reloadBonus = 1;
                                 }
                                 if (a.handle == "Spark Up III")
                                 {
-                                    bt1 = 2;
+                                    shotCount = 2;
                                 }
                                 if (a.handle == "Spark Up IV")
                                 {
-                                    bAtk = 1;
+                                    bonusAttack = 1;
                                 }
                                 if (a.handle == "Spark Up V")
                                 {
-                                    bSpd = 2;
+                                    bonusSpeed = 2;
                                 }
                                 if (a.handle == "Spark Up VI")
                                 {
-                                    bnRld = 2;
+                                    reloadBonus = 2;
                                 }
                                 if (a.handle == "Spark Up Max")
                                 {
-                                    bt1 = 3;
+                                    shotCount = 3;
                                 }
                             }
                         }
@@ -354,56 +354,56 @@ namespace Intelligence
                         // Apply Spark level bonus.
                         if (selectedWeapon == 0)
                         {
-                            // bt1 sets the spread: one shot 48 pixels up, two at 64 and 32, or
+                            // shotCount sets the spread: one shot 48 pixels up, two at 64 and 32, or
                             // three at 64, 48 and 32, each measured to the bullet's centre.
-                            if (bt1 == 1)
+                            if (shotCount == 1)
                             {
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -48 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                             }
-                            if (bt1 == 2)
+                            if (shotCount == 2)
                             {
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -64 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -32 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                             }
-                            if (bt1 == 3)
+                            if (shotCount == 3)
                             {
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -64 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -48 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                                 weapons[selectedWeapon].bullets.Add(new Bullet(
                                 position + new Vector2(0, -32 - weapons[selectedWeapon].bulletTex.Height / 2),
-                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bSpd), 0),
+                                new Vector2(weaponDirection * (weapons[selectedWeapon].speed + bonusSpeed), 0),
                                 weapons[selectedWeapon].maxLife,
-                                weapons[selectedWeapon].attack + bAtk,
+                                weapons[selectedWeapon].attack + bonusAttack,
                                 weaponDirection));
                             }
                             // Each reload step shortens the delay by 50, so a reloadRate of 300
-                            // with bnRld at 2 becomes 200.
-                            weapons[selectedWeapon].reloadTimer = weapons[selectedWeapon].reloadRate - 50 * bnRld;
+                            // with reloadBonus at 2 becomes 200.
+                            weapons[selectedWeapon].reloadTimer = weapons[selectedWeapon].reloadRate - 50 * reloadBonus;
                             sound.PlaySfx(weapons[selectedWeapon].fireSound);
                             ep -= weapons[selectedWeapon].energy;
                         }

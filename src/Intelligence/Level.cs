@@ -740,7 +740,7 @@ namespace Intelligence
                                 // Only the selected weapon's bullets are tested, and piercing
                                 // weapons pass through tiles. A hit marks the bullet done and
                                 // spawns four explosions moving at 5 px in each axis direction.
-                                if (!player.weapons[player.selectedWeapon].peircing)
+                                if (!player.weapons[player.selectedWeapon].piercing)
                                 {
                                     foreach (Bullet bullet in player.weapons[player.selectedWeapon].bullets)
                                     {
@@ -770,7 +770,7 @@ namespace Intelligence
                                 {
                                     if (enemies[e].isOnScreen)
                                     {
-                                        if (enemies[e].weapon != null && !enemies[e].weapon.peircing)
+                                        if (enemies[e].weapon != null && !enemies[e].weapon.piercing)
                                         {
                                             // Inside these loops only flags and the separate
                                             // explosions lists change, so the bullet lists being

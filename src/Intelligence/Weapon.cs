@@ -37,7 +37,7 @@ namespace Intelligence
         public int reloadRate;
         public int reloadTimer;
 
-        public bool peircing;
+        public bool piercing;
         public bool blocking;
 
         public string fireSound;
@@ -96,7 +96,7 @@ namespace Intelligence
             // The timer starts at the full rate, so a new weapon counts down the whole reload
             // first.
             reloadTimer = reloadRate;
-            peircing = bool.Parse(split[8]);
+            piercing = bool.Parse(split[8]);
             blocking = bool.Parse(split[9]);
 
             fireSound = split[10];

@@ -39,7 +39,7 @@ namespace TEA
         /// These counters all accumulate milliseconds; Draw divides them to get whole hours,
         /// minutes and seconds.
         /// </summary>
-        public int milleseconds_played = 0;
+        public int milliseconds_played = 0;
         public Color playerColor = Color.White;
         public string tex_path;
         public Texture2D tex;

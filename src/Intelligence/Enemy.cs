@@ -77,8 +77,8 @@ namespace Intelligence
             this.level = level;
             this.position = position;
 
-            using System.IO.StreamReader testFile = new System.IO.StreamReader("Data/Database/Enemies.txt");
-            string line = testFile.ReadLine();
+            using System.IO.StreamReader reader = new System.IO.StreamReader("Data/Database/Enemies.txt");
+            string line = reader.ReadLine();
             string[] dat = line.Split('\t');
 
             // Scans the database line by line until the first column matches spriteSet. Only the
@@ -86,10 +86,10 @@ namespace Intelligence
             // and the Split call throws.
             while (dat[0] != spriteSet)
             {
-                line = testFile.ReadLine();
+                line = reader.ReadLine();
                 dat = line.Split('\t');
             }
-            testFile.Close();
+            reader.Close();
 
             // Columns are name, hp, move speed, weapon, behavior code, boss flag and sprite
             // folder. Numbers are parsed with the invariant culture so a value like 1.5 reads the
@@ -102,10 +102,10 @@ namespace Intelligence
 
             // Only codes 0, 1 and 2 set a behavior. Any other value leaves the field at its
             // default, which is Floor.
-            int bev = int.Parse(dat[4], System.Globalization.CultureInfo.InvariantCulture);
-            if (bev == 0) behavior = Behavior.Floor;
-            if (bev == 1) behavior = Behavior.Wall;
-            if (bev == 2) behavior = Behavior.Flying;
+            int behaviorCode = int.Parse(dat[4], System.Globalization.CultureInfo.InvariantCulture);
+            if (behaviorCode == 0) behavior = Behavior.Floor;
+            if (behaviorCode == 1) behavior = Behavior.Wall;
+            if (behaviorCode == 2) behavior = Behavior.Flying;
 
             isBoss = bool.Parse(dat[5]);
 

@@ -681,13 +681,13 @@ namespace Intelligence
 
                 // True only when every enemy in the level is done, not just bosses. With no
                 // enemies it is true at once, so '!' tiles open on the first frame.
-                bool bossesDead = true;
+                bool enemiesGone = true;
 
                 foreach (Enemy e in enemies)
                 {
                     if (!e.isDone)
                     {
-                        bossesDead = false;
+                        enemiesGone = false;
                     }
                 }
 
@@ -722,7 +722,7 @@ namespace Intelligence
 
                             if (tiles[i, j].Collision == TileCollision.TillEnemiesGone)
                             {
-                                if (bossesDead)
+                                if (enemiesGone)
                                 {
                                     tiles[i, j].Collision = TileCollision.Passable;
                                     // Clearing the texture makes DrawTiles skip this tile from now
@@ -1325,10 +1325,10 @@ namespace Intelligence
             r.AsyncWaitHandle.Close();
 
             // Combine the save game path with the mapdata path
-            string filename = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
+            string saveDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
             // The folder must exist before OpenFile can create files in it.
-            container.CreateDirectory(filename);
-            Stream stream = container.OpenFile(filename + this.name + "_G.tea", FileMode.OpenOrCreate);
+            container.CreateDirectory(saveDirectory);
+            Stream stream = container.OpenFile(saveDirectory + this.name + "_G.tea", FileMode.OpenOrCreate);
             StreamWriter writer = new StreamWriter(stream);
 
             // Line i belongs to the i-th gem as the map created it. Reloading is only correct if
@@ -1340,7 +1340,7 @@ namespace Intelligence
 
             writer.Close();
 
-            stream = container.OpenFile(filename + this.name + "_E.tea", FileMode.OpenOrCreate);
+            stream = container.OpenFile(saveDirectory + this.name + "_E.tea", FileMode.OpenOrCreate);
             writer = new StreamWriter(stream);
 
             foreach (Enemy enemy in enemies)
@@ -1374,15 +1374,15 @@ namespace Intelligence
             r.AsyncWaitHandle.Close();
 
             // Combine the save game path with the mapdata path
-            string filename = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
-            container.CreateDirectory(filename);
+            string saveDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
+            container.CreateDirectory(saveDirectory);
 
             // A missing file leaves objects as the map created them. Extra lines are ignored, and
             // if the file runs short, the remaining gems keep their current state. A line that is
             // not True or False makes Boolean.Parse throw.
-            if (container.FileExists(filename + this.name + "_G.tea"))
+            if (container.FileExists(saveDirectory + this.name + "_G.tea"))
             {
-                Stream stream = container.OpenFile(filename + this.name + "_G.tea", FileMode.Open);
+                Stream stream = container.OpenFile(saveDirectory + this.name + "_G.tea", FileMode.Open);
                 StreamReader reader = new StreamReader(stream);
 
                 foreach (Gem gem in gems)
@@ -1397,9 +1397,9 @@ namespace Intelligence
 
             }
 
-            if (container.FileExists(filename + this.name + "_E.tea"))
+            if (container.FileExists(saveDirectory + this.name + "_E.tea"))
             {
-                Stream stream = container.OpenFile(filename + this.name + "_E.tea", FileMode.Open);
+                Stream stream = container.OpenFile(saveDirectory + this.name + "_E.tea", FileMode.Open);
                 StreamReader reader = new StreamReader(stream);
 
                 foreach (Enemy enemy in enemies)

@@ -60,15 +60,15 @@ namespace Intelligence
             r.AsyncWaitHandle.Close();
 
             string saveDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
-            string saveDirectory2 = Path.Combine(container.DisplayName, "Data/SavedGames/MapData_" + slot + "/");
+            string slotDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData_" + slot + "/");
             // Both folders are created before any listing or copying, so a first save never lists
             // or writes into a folder that is missing.
             container.CreateDirectory(saveDirectory);
-            container.CreateDirectory(saveDirectory2);
+            container.CreateDirectory(slotDirectory);
 
             // Only the slot folder is cleared, so maps with no working data leave nothing stale
             // behind in the slot.
-            string[] files = container.GetFileNames(saveDirectory2);
+            string[] files = container.GetFileNames(slotDirectory);
 
             // Delete all files in the save directory.
             foreach (string file in files)
@@ -83,7 +83,7 @@ namespace Intelligence
                 if (container.FileExists(saveDirectory + map + "_G.tea"))
                 {
                     Stream stream = container.OpenFile(saveDirectory + map + "_G.tea", FileMode.OpenOrCreate);
-                    Stream stream2 = container.CreateFile(saveDirectory2 + map + "_G.tea");
+                    Stream stream2 = container.CreateFile(slotDirectory + map + "_G.tea");
                     StreamReader rdr = new StreamReader(stream);
                     StreamWriter writer = new StreamWriter(stream2);
 
@@ -100,7 +100,7 @@ namespace Intelligence
                     stream2.Close();
 
                     stream = container.OpenFile(saveDirectory + map + "_E.tea", FileMode.OpenOrCreate);
-                    stream2 = container.CreateFile(saveDirectory2 + map + "_E.tea");
+                    stream2 = container.CreateFile(slotDirectory + map + "_E.tea");
                     rdr = new StreamReader(stream);
                     writer = new StreamWriter(stream2);
 
@@ -141,9 +141,9 @@ namespace Intelligence
             r.AsyncWaitHandle.Close();
 
             string saveDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData/");
-            string saveDirectory2 = Path.Combine(container.DisplayName, "Data/SavedGames/MapData_" + slot + "/");
+            string slotDirectory = Path.Combine(container.DisplayName, "Data/SavedGames/MapData_" + slot + "/");
             container.CreateDirectory(saveDirectory);
-            container.CreateDirectory(saveDirectory2);
+            container.CreateDirectory(slotDirectory);
 
             // The working folder is emptied first, so maps with no copy in the slot start with no
             // saved object data.
@@ -157,9 +157,9 @@ namespace Intelligence
 
             foreach (string map in maps)
             {
-                if (container.FileExists(saveDirectory2 + map + "_G.tea"))
+                if (container.FileExists(slotDirectory + map + "_G.tea"))
                 {
-                    Stream stream = container.OpenFile(saveDirectory2 + map + "_G.tea", FileMode.Open);
+                    Stream stream = container.OpenFile(slotDirectory + map + "_G.tea", FileMode.Open);
                     Stream stream2 = container.CreateFile(saveDirectory + map + "_G.tea");
                     StreamReader rdr = new StreamReader(stream);
                     StreamWriter writer = new StreamWriter(stream2);
@@ -176,7 +176,7 @@ namespace Intelligence
 
                     // This uses FileMode.Open, so a slot that holds a _G file without its _E file
                     // throws here, after the working folder has already been cleared.
-                    stream = container.OpenFile(saveDirectory2 + map + "_E.tea", FileMode.Open);
+                    stream = container.OpenFile(slotDirectory + map + "_E.tea", FileMode.Open);
                     stream2 = container.CreateFile(saveDirectory + map + "_E.tea");
                     rdr = new StreamReader(stream);
                     writer = new StreamWriter(stream2);

@@ -71,15 +71,15 @@ namespace AdventureRpg {
             // The icon is 64×64, placed 80 px left of the text and 16 px above it, and fades with
             // the text.
             if (tex != null)
-                batch.Draw(tex, new Rectangle((int)pos.X - 64 - 16, (int)pos.Y - 16, 64, 64), new Color((int)255, (int)255, (int)255, (int)valColor.A));
+                batch.Draw(tex, new Rectangle((int)pos.X - 64 - 16, (int)pos.Y - 16, 64, 64), new Color(255, 255, 255, (int)valColor.A));
 
-            font.DrawColor(batch, font.large, value ?? "", new Vector2((int)pos.X, (int)pos.Y), new Color((int)valColor.R, (int)valColor.G, (int)valColor.B, (int)valColor.A));
+            font.DrawColor(batch, font.large, value ?? "", new Vector2((int)pos.X, (int)pos.Y), valColor);
         }
         public void DrawXLarge(SpriteBatch batch, Font font) {
             if (tex != null)
-                batch.Draw(tex, new Rectangle((int)pos.X - 64 - 16, (int)pos.Y - 16, 64, 64), new Color((int)255, (int)255, (int)255, (int)valColor.A));
+                batch.Draw(tex, new Rectangle((int)pos.X - 64 - 16, (int)pos.Y - 16, 64, 64), new Color(255, 255, 255, (int)valColor.A));
 
-            font.DrawColor(batch, font.xLarge, value ?? "", new Vector2((int)pos.X, (int)pos.Y), new Color((int)valColor.R, (int)valColor.G, (int)valColor.B, (int)valColor.A));
+            font.DrawColor(batch, font.xLarge, value ?? "", new Vector2((int)pos.X, (int)pos.Y), valColor);
         }
     }
 }

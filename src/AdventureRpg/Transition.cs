@@ -76,7 +76,7 @@ namespace AdventureRpg
 			{
                 // The colour is built before the alpha step, so the drawn alpha trails by one
                 // update. At speed 15 the fade takes 17 updates to finish.
-                currentColor = new Color((int)color.R, (int)color.G, (int)color.B, (byte)screenAlpha);
+                currentColor = new Color(color.R, color.G, color.B, (byte)screenAlpha);
 
 				screenAlpha += tranSpeed;
 				if(screenAlpha >= maxTran)
@@ -87,7 +87,7 @@ namespace AdventureRpg
 			}
 			if(tranType == TranType.FadeIn)
 			{
-                currentColor = new Color((int)color.R, (int)color.G, (int)color.B, (byte)screenAlpha);
+                currentColor = new Color(color.R, color.G, color.B, (byte)screenAlpha);
 
 				screenAlpha -= tranSpeed;
 				if(screenAlpha <= 0)

@@ -217,7 +217,7 @@ namespace Intelligence
                     if (weapon != null && weapon.reloadTimer == 0)
                     {
                         weapon.bullets.Add(new Bullet(
-                            position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed * (int)direction, 0), weapon.maxLife, weapon.attack, (int)direction));
+                            position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed * (int)direction, 0), weapon.maxLife, weapon.attack, (int)direction));
 
                         // The next delay is random, between reloadRate and 2 * reloadRate - 1. For
                         // example, with a reloadRate of 60 it lands somewhere from 60 to 119, so
@@ -273,10 +273,10 @@ namespace Intelligence
                         // both sides can fire two at once.
                         if (Level.GetCollision(tileX + 1, tileY - 1) == TileCollision.Passable)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed * 1, 0), weapon.maxLife, weapon.attack, 1));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed, 0), weapon.maxLife, weapon.attack, 1));
                         if (Level.GetCollision(tileX - 1, tileY - 1) == TileCollision.Passable)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed * -1, 0), weapon.maxLife, weapon.attack, -1));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(-weapon.speed, 0), weapon.maxLife, weapon.attack, -1));
 
                         weapon.reloadTimer = weapon.reloadRate + rand.Next(weapon.reloadRate);
 
@@ -327,16 +327,16 @@ namespace Intelligence
 
                         if (dir == 0)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed, 0), weapon.maxLife, weapon.attack, (int)direction));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(weapon.speed, 0), weapon.maxLife, weapon.attack, (int)direction));
                         if (dir == 1)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(-weapon.speed, 0), weapon.maxLife, weapon.attack, (int)direction));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(-weapon.speed, 0), weapon.maxLife, weapon.attack, (int)direction));
                         if (dir == 2)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(0, weapon.speed), weapon.maxLife, weapon.attack, (int)direction));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(0, weapon.speed), weapon.maxLife, weapon.attack, (int)direction));
                         if (dir == 3)
                             weapon.bullets.Add(new Bullet(
-                                position + new Vector2(0, 0 - 48 - weapon.bulletTex.Height / 2), new Vector2(0, -weapon.speed), weapon.maxLife, weapon.attack, (int)direction));
+                                position + new Vector2(0, -48 - weapon.bulletTex.Height / 2), new Vector2(0, -weapon.speed), weapon.maxLife, weapon.attack, (int)direction));
 
                         weapon.reloadTimer = weapon.reloadRate + rand.Next(weapon.reloadRate);
 

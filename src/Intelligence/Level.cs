@@ -606,7 +606,7 @@ namespace Intelligence
                 UpdateGems(gameTime, sound, system, ref player, achievementHandler, achievements);
 
                 // Falling off the bottom of the level kills the player.
-                Microsoft.Xna.Framework.Rectangle playerBounds = player.BoundingRectangle;
+                Rectangle playerBounds = player.BoundingRectangle;
                 // Dies once the top of the player's box is at or below the bottom edge of the
                 // grid, meaning the player is fully out of the level.
                 if (playerBounds.Top >= Height * Tile.Height)
@@ -1120,12 +1120,12 @@ namespace Intelligence
             // the frame rate. Starting at 255 and moving down, a full cycle is 510 draws.
             if (changeDirection == 1)
             {
-                phase += (byte)1;
+                phase += 1;
             }
 
             else
             {
-                phase -= (byte)1;
+                phase -= 1;
             }
 
             if (phase <= 0 || phase >= 255)
@@ -1277,7 +1277,7 @@ namespace Intelligence
                                 Vector2 position = new Vector2(x, y) * Tile.Size;
                                 if (position.X > camera.pos.X - 400 && position.X < camera.pos.X + 800 && position.Y > camera.pos.Y - 300 && position.Y < camera.pos.Y + 600)
                                 {
-                                    spriteBatch.Draw(texture, position - camera.pos, new Color(255, 255, 255, 255));
+                                    spriteBatch.Draw(texture, position - camera.pos, Color.White);
                                     spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, (int)this.glow));
                                 }
                             }
@@ -1290,7 +1290,7 @@ namespace Intelligence
                             Vector2 position = new Vector2(x, y) * Tile.Size;
                             if (position.X > camera.pos.X - 400 && position.X < camera.pos.X + 800 && position.Y > camera.pos.Y - 300 && position.Y < camera.pos.Y + 600)
                             {
-                                spriteBatch.Draw(texture, position - camera.pos, new Color(255, 255, 255, 255));
+                                spriteBatch.Draw(texture, position - camera.pos, Color.White);
                                 spriteBatch.Draw(glow, position - camera.pos, new Color(255, 255, 255, (int)this.glow));
                             }
                         }

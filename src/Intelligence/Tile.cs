@@ -75,7 +75,7 @@ namespace Intelligence
             timer = maxTime;
             maxTimer = maxTime;
             // Starts with zero size until a real box is assigned.
-            collisionBox = new Rectangle(0, 0, 0, 0);
+            collisionBox = Rectangle.Empty;
             Texture = texture;
             Collision = collision;
             Glow = glowTex;

@@ -181,7 +181,7 @@ namespace SpaceAdventure
                 credits = Int32.Parse(rdr.ReadLine(), CultureInfo.InvariantCulture);
                 // The colour lines are parsed without the invariant culture, unlike the rest of
                 // the file.
-                menu.playerColor = new Color((int)Byte.Parse(rdr.ReadLine()), (int)Byte.Parse(rdr.ReadLine()), (int)Byte.Parse(rdr.ReadLine()));
+                menu.playerColor = new Color(Byte.Parse(rdr.ReadLine()), Byte.Parse(rdr.ReadLine()), Byte.Parse(rdr.ReadLine()));
                 Main.screenSize.X = Int32.Parse(rdr.ReadLine(), CultureInfo.InvariantCulture);
                 Main.screenSize.Y = Int32.Parse(rdr.ReadLine(), CultureInfo.InvariantCulture);
                 Main.screenSize.Width = Int32.Parse(rdr.ReadLine(), CultureInfo.InvariantCulture);

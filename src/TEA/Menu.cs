@@ -422,7 +422,7 @@ namespace TEA
         /// </summary>
         public void Draw(SpriteBatch batch, Window window, Font font, Cursor cursor, Player player, List<Achievement> achievements, AchievementHandler achievementHandler, SpaceAdventure.System system, int[] event_handle)
         {
-            batch.Draw(tex, new Vector2(0, 0), new Color(255, 255, 255, 255));
+            batch.Draw(tex, Vector2.Zero, Color.White);
 
             if (current_state == MenuState.Hub || current_state == MenuState.Party)
             {

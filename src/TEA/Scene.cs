@@ -192,7 +192,7 @@ namespace TEA {
 
         public void Draw(SpriteBatch batch, Camera camera, Vector2 position, Font font, Window window) {
             //calculate position
-            pos[phase] = position - camera.pos + new Vector2(0 - 248, 0 - 225);
+            pos[phase] = position - camera.pos + new Vector2(-248, -225);
 
             if (header[phase] != "" && header[phase] != null && header[phase] != "MoveNpc" && header[phase] != "MovePlayer" && header[phase] != "MoveCamera" && header[phase] != "RotateCamera") {
                 //background

@@ -117,7 +117,7 @@ namespace TEA
 
         public void Draw(SpriteBatch batch, Font font, Cursor cursor, Window window, SpaceAdventure.System system)
         {
-            batch.Draw(system.titleTex, new Vector2(0, 0), Color.White);
+            batch.Draw(system.titleTex, Vector2.Zero, Color.White);
 
             if(titlestate == TitleState.Main)
             {

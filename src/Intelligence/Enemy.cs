@@ -189,8 +189,8 @@ namespace Intelligence
                     // Tiles are 64 px. Subtracting the direction steps back one tile, so the
                     // checks below that add the direction look at the column the leading edge is
                     // in.
-                    int tileX = (int)Math.Floor(x / 64f) - (int)direction;
-                    int tileY = (int)Math.Floor(Position.Y / 64f);
+                    int tileX = (int)Math.Floor(x / Tile.Width) - (int)direction;
+                    int tileY = (int)Math.Floor(Position.Y / Tile.Height);
 
                     // While waiting, the enemy stands still. It flips direction once waitTime
                     // reaches zero, so each obstacle costs MaxWaitTime seconds before turning.
@@ -243,8 +243,8 @@ namespace Intelligence
 
                     //Calc tile position
                     // The direction runs along Y here, so the column is the enemy's own one.
-                    int tileX = (int)Math.Floor(Position.X / 64f);
-                    int tileY = (int)Math.Floor(Position.Y / 64f);
+                    int tileX = (int)Math.Floor(Position.X / Tile.Width);
+                    int tileY = (int)Math.Floor(Position.Y / Tile.Height);
 
                     if (waitTime > 0)
                     {
@@ -297,8 +297,8 @@ namespace Intelligence
 
                     //Calc tile position
                     float x = Position.X + localBounds.Width / 2 * (int)direction;
-                    int tileX = (int)Math.Floor(x / 64f) - (int)direction;
-                    int tileY = (int)Math.Floor(Position.Y / 64f);
+                    int tileX = (int)Math.Floor(x / Tile.Width) - (int)direction;
+                    int tileY = (int)Math.Floor(Position.Y / Tile.Height);
 
                     if (waitTime > 0)
                     {
@@ -403,8 +403,8 @@ namespace Intelligence
                 if (behavior == Behavior.Wall)
                 {
                     float x = Position.X + localBounds.Width / 2 * (int)direction;
-                    int tileX = (int)Math.Floor(x / 64f) - (int)direction;
-                    int tileY = (int)Math.Floor(Position.Y / 64f);
+                    int tileX = (int)Math.Floor(x / Tile.Width) - (int)direction;
+                    int tileY = (int)Math.Floor(Position.Y / Tile.Height);
                     SpriteEffects flip = SpriteEffects.None;
 
                     // The wall enemy faces toward its open side. If both sides are open, the later

@@ -243,7 +243,7 @@ namespace Intelligence
                     // The collision box is fixed at 64 px per tile. For example, tile (2, 3) gets
                     // (128, 192, 64, 64). Bullets test against this box, and Illusion tiles test
                     // the player against it.
-                    tiles[x, y].collisionBox = new Rectangle(64 * x, 64 * y, 64, 64);
+                    tiles[x, y].collisionBox = new Rectangle(Tile.Width * x, Tile.Height * y, Tile.Width, Tile.Height);
                 }
             }
         }

@@ -88,9 +88,8 @@ namespace Intelligence
             graphics.PreferredBackBufferHeight = BackBufferHeight;
             Content.RootDirectory = "Content";
 
-            // 166666 ticks is 16.6666 ms, one frame at TargetFrameRate (60 per second); the
-            // constant itself is not used here.
-            TargetElapsedTime = TimeSpan.FromTicks(166666);
+            // One frame at TargetFrameRate: 166666 ticks, 16.6666 ms.
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / TargetFrameRate);
 
 
             deviceManager = new StorageDeviceManager(this);

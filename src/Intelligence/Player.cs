@@ -558,10 +558,10 @@ namespace Intelligence
             // left, and Ceiling minus one stops an edge lying exactly on a boundary from reaching
             // the next tile. Left 100 and Right 164 give tiles 1 to 2, while Right 128 gives tile
             // 1 only.
-            int leftTile = (int)Math.Floor(bounds.Left / 64f);
-            int rightTile = (int)Math.Ceiling(bounds.Right / 64f) - 1;
-            int topTile = (int)Math.Floor(bounds.Top / 64f);
-            int bottomTile = (int)Math.Ceiling(bounds.Bottom / 64f) - 1;
+            int leftTile = (int)Math.Floor((float)bounds.Left / Tile.Width);
+            int rightTile = (int)Math.Ceiling((float)bounds.Right / Tile.Width) - 1;
+            int topTile = (int)Math.Floor((float)bounds.Top / Tile.Height);
+            int bottomTile = (int)Math.Ceiling((float)bounds.Bottom / Tile.Height) - 1;
 
             // Reset flag to search for ground collision.
             isOnGround = false;

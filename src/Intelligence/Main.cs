@@ -705,8 +705,7 @@ namespace Intelligence
                 }
             }
             //The level file is named after the level
-            string levelPath = filename + ".txt";
-            levelPath = System.IO.Path.Combine("", "Data/Maps/" + levelPath);
+            string levelPath = "Data/Maps/" + filename + ".txt";
 
             if (level != null)
             {
@@ -791,8 +790,7 @@ namespace Intelligence
         private void LoadNextLevel(string filename, Vector2 position)
         {
             //The level file is named after the level
-            string levelPath = filename + ".txt";
-            levelPath = System.IO.Path.Combine("", "Data/Maps/" + levelPath);
+            string levelPath = "Data/Maps/" + filename + ".txt";
 
             if (level != null)
             {
@@ -934,12 +932,6 @@ namespace Intelligence
         /// </summary>
         private void DrawHud()
         {
-            // The title-safe values are computed but the HUD is drawn at fixed pixel positions.
-            Rectangle titleSafeArea = GraphicsDevice.Viewport.TitleSafeArea;
-            Vector2 hudLocation = new Vector2(titleSafeArea.X, titleSafeArea.Y);
-            Vector2 center = new Vector2(titleSafeArea.X + (titleSafeArea.Width / 2.0f),
-                                         titleSafeArea.Y + (titleSafeArea.Height / 2.0f));
-
             batch.Draw(bitTex, new Rectangle(56, 24, 70, 36), Color.White);
             font.Draw(batch, font.small, system.credits + "",new Vector2(64, 32));
         }
@@ -984,8 +976,7 @@ namespace Intelligence
         public void LoadAchievements()
         {
             achievements = new List<Achievement>();
-            System.IO.StreamReader achievementList;
-            achievementList = new System.IO.StreamReader("Data/Database/Achievement.txt");
+            System.IO.StreamReader achievementList = new System.IO.StreamReader("Data/Database/Achievement.txt");
             // The first line of the file is a header and is skipped. Each line after it is
             // tab-separated, and only its first field, the handle, is used.
             achievementList.ReadLine();

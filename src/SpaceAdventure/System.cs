@@ -208,12 +208,10 @@ namespace SpaceAdventure
         /// </summary>
         public void LoadSaveFiles(ref StorageContainer container, StorageDeviceManager deviceManager)
         {
-            int i = 0;
-
             saveFiles = new List<SaveFile>();
 
 
-            for (i = 0; i < 5; i++)
+            for (int i = 0; i < 5; i++)
             {
                 try
                 {

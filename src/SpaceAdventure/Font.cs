@@ -74,9 +74,9 @@ namespace SpaceAdventure {
             batch.DrawString(font, input, (pos + new Vector2(2.0f, 2.0f)), new Color(0, 0, 0, 150));
             batch.DrawString(font, input, (pos), (color));
         }
-        public void DrawColor(SpriteBatch batch, SpriteFont font, string input, Vector2 pos, Color whatever) {
+        public void DrawColor(SpriteBatch batch, SpriteFont font, string input, Vector2 pos, Color textColor) {
             batch.DrawString(font, input, (pos + new Vector2(2.0f, 2.0f)), new Color(0, 0, 0, 150));
-            batch.DrawString(font, input, (pos), whatever);
+            batch.DrawString(font, input, (pos), textColor);
         }
     }
 }

@@ -570,8 +570,7 @@ namespace TEA
                 font.Draw(batch, font.large, "Screen #" + ((int)pos[0].X + 1), new Vector2(64, 504));
             }
 
-            // Shows achievements in pages of 11; minus is the page number picked from the cursor
-            // row.
+            // Shows achievements in pages of 11; the page is picked from the cursor row.
             if(current_state == MenuState.Achievements)
             {
                 font.Draw(batch, font.medium, "ID", new Vector2(128, 128), font.color);
@@ -581,25 +580,25 @@ namespace TEA
 
                 Color cursorColor = new Color(100, 100, 100);
 
-                int minus = 0;
+                int page = 0;
 
                 // Rows 0-10 are page 0, 11-21 page 1, 22-32 page 2, 33 and up page 3; nothing
                 // beyond page 3.
                 if (pos[0].Y > 10)
-                    minus = 1;
+                    page = 1;
 
                 if (pos[0].Y > 21)
-                    minus = 2;
+                    page = 2;
 
                 if (pos[0].Y > 32)
-                    minus = 3;
+                    page = 3;
 
                 // First index on the page; e.g. page 2 starts at 22 and draws through 32.
-                int plus = 11 * minus;
+                int pageStart = 11 * page;
                 
                 
-                count = plus;
-                for (; count <= plus + 10; count++)
+                count = pageStart;
+                for (; count <= pageStart + 10; count++)
                 {
                     // Skips rows past the end so a short final page does not index out of range.
                     if (count < achievements.Count)
@@ -607,24 +606,24 @@ namespace TEA
                         cursorColor = font.color;
                         // Rows step 36 px from y 160 relative to the page start; the last term
                         // uses pos[1], not the achievement cursor.
-                        font.Draw(batch, font.medium,achievements[count].handle ?? "", new Vector2(128, 160 + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y / 11f))), cursorColor, 13);
+                        font.Draw(batch, font.medium,achievements[count].handle ?? "", new Vector2(128, 160 + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y / 11f))), cursorColor, 13);
                         if (achievements[count].isUnlocked)
                         {
-                            batch.Draw(achievements[count].tex, new Vector2(64, 160 + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y / 11f))), Color.White);
-                            font.Draw(batch, font.medium, "Unlocked!", new Vector2(416, 160  + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y / 11f))), cursorColor);
+                            batch.Draw(achievements[count].tex, new Vector2(64, 160 + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y / 11f))), Color.White);
+                            font.Draw(batch, font.medium, "Unlocked!", new Vector2(416, 160  + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y / 11f))), cursorColor);
                         }
                         else
                         {
-                            batch.Draw(achievements[count].mysteryTex, new Vector2(64, 160 + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y / 11f))), Color.White);
+                            batch.Draw(achievements[count].mysteryTex, new Vector2(64, 160 + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y / 11f))), Color.White);
 
                             if (achievements[count].variable > 0)
                             {
                                 // Progress percent truncates; e.g. 3 of 8 gives 37.
-                                font.DrawGray(batch, font.medium, (int)(100f / achievements[count].variableGoal * achievements[count].variable) + "%", new Vector2(416, 160 + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y/11f))), cursorColor);
+                                font.DrawGray(batch, font.medium, (int)(100f / achievements[count].variableGoal * achievements[count].variable) + "%", new Vector2(416, 160 + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y/11f))), cursorColor);
                             }
                             else
                             {
-                                font.DrawGray(batch, font.medium, "0%", new Vector2(416, 160 + 36 * (count - (11 * minus)) - (384 * (int)(pos[1].Y / 11f))), cursorColor);
+                                font.DrawGray(batch, font.medium, "0%", new Vector2(416, 160 + 36 * (count - (11 * page)) - (384 * (int)(pos[1].Y / 11f))), cursorColor);
                             }
                         }
                     }
